@@ -1,0 +1,5 @@
+public class NetworkEventos {
+
+	public static bool isServer;
+	public static bool isClient;
+}

@@ -13,13 +13,11 @@ public static class Exemplo {
 
 	public static string modo;
 	public static List<NetworkPlayer> carros = new List<NetworkPlayer> ();
-	static Dictionary<(NetworkPlayer, FieldInfo), object> vistos = new Dictionary<(NetworkPlayer, FieldInfo), object> ();
+	static Dictionary<(NetworkPlayer, FieldInfo), object> vistos = new ();
 	static string resto;
 	const BindingFlags membros = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 
-	/// <summary>
-	/// Argumentos: host, cliente ou dedicado; nome do jogador; cor RRGGBB
-	/// </summary>
+	// Argumentos: host, cliente ou dedicado; nome do jogador; cor RRGGBB
 	static void Main (string[] args) {
 		Principal.nomePrincipal = args [1];
 		ColorUtility.TryParseHtmlString ("#" + args [2], out Principal.corPrincipal);
@@ -45,9 +43,7 @@ public static class Exemplo {
 		return obj;
 	}
 
-	/// <summary>
-	/// Carrega a cena, sempre a partir de uma cena vazia
-	/// </summary>
+	// Carrega a cena, sempre a partir de uma cena vazia
 	public static void MontaCena (string m) {
 		modo = m;
 		GameObject.cena.Clear ();
@@ -59,34 +55,22 @@ public static class Exemplo {
 		}
 		Novo ("network_pista");
 		Novo ("nome_pista").AddComponent<TextMesh> ();
-		GameObject principal = Novo ("MainCamera", null, "MainCamera");
-		principal.AddComponent<Camera> ();
-		principal.AddComponent<CameraSmoothFollow> ();
-		GameObject network = Novo ("CameraNetwork");
-		network.AddComponent<Camera> ();
-		GameObject telaMultiplayer = Novo ("multiplayer", network);
+		Novo ("MainCamera", null, "MainCamera").AddComponent<Camera> ().gameObject.AddComponent<CameraSmoothFollow> ();
+		Novo ("CameraMapa").AddComponent<Camera> ().gameObject.AddComponent<CameraSmoothFollow> ();
+		GameObject telaMultiplayer = Novo ("multiplayer", Novo ("CameraNetwork").AddComponent<Camera> ().gameObject);
 		Novo ("voltas", telaMultiplayer).AddComponent<TextMesh> ();
 		Novo ("ok", telaMultiplayer).SetActive (false);
 		Novo ("aguarde", telaMultiplayer).SetActive (false);
-		GameObject mapa = Novo ("CameraMapa");
-		mapa.AddComponent<Camera> ();
-		mapa.AddComponent<CameraSmoothFollow> ();
-		GameObject chat = Novo ("NetworkChat");
-		chat.AddComponent<Text> ();
-		chat.AddComponent<NetworkChat> ();
+		Novo ("NetworkChat").AddComponent<Text> ().gameObject.AddComponent<NetworkChat> ();
 		Novo ("mapa2").AddComponent<ChangeMap> ();
 		Novo ("NetworkManager").AddComponent<NetworkManager> ();
 		Novo ("carroNetworkDedicated").AddComponent<NetworkServerDedicated> ();
-		GameObject jogo = Novo ("Principal");
-		jogo.AddComponent<Principal> ();
-		NetworkStartScene networkStartScene = jogo.AddComponent<NetworkStartScene> ();
+		NetworkStartScene networkStartScene = Novo ("Principal").AddComponent<Principal> ().gameObject.AddComponent<NetworkStartScene> ();
 		networkStartScene.StartAsServer = modo != "cliente";
 		networkStartScene.StartAsDedicatedServer = modo == "dedicado";
 	}
 
-	/// <summary>
-	/// Cria o carro de um jogador que entra e chama seu Start
-	/// </summary>
+	// Cria o carro de um jogador que entra e chama seu Start
 	public static NetworkPlayer Entra (bool local) {
 		GameObject carro = Novo ("carro", null, "carro");
 		NetworkPlayer networkPlayer = carro.AddComponent<NetworkPlayer> ();
@@ -96,18 +80,14 @@ public static class Exemplo {
 		carro.AddComponent<ContaVoltas> ();
 		carro.AddComponent<AudioListener> ().enabled = false;
 		Novo ("Carro", Novo ("f1carroCap", carro)).AddComponent<MeshRenderer> ().material = new Material (new Shader ());
-		GameObject nome = Novo ("PlayerName", carro);
-		nome.AddComponent<TextMesh> ();
-		nome.AddComponent<MeshRenderer> ();
+		Novo ("PlayerName", carro).AddComponent<TextMesh> ().gameObject.AddComponent<MeshRenderer> ();
 		carros.Add (networkPlayer);
 		Sincroniza (networkPlayer, false);
 		Chama (networkPlayer, "Start");
 		return networkPlayer;
 	}
 
-	/// <summary>
-	/// "entra", ou "N Membro args": chama o método do carro N ou ajusta seu campo
-	/// </summary>
+	// "entra", ou "N Membro args": chama o método do carro N ou ajusta seu campo
 	public static void Executa (string linha) {
 		string[] partes = linha.Split (' ', 3);
 		int n;
@@ -148,9 +128,7 @@ public static class Exemplo {
 		obj.GetType ().GetMethod (metodo, membros).Invoke (obj, args);
 	}
 
-	/// <summary>
-	/// Um quadro: Update dos carros, LateUpdate das cameras, hooks dos SyncVars alterados
-	/// </summary>
+	// Um quadro: Update dos carros, LateUpdate das cameras, hooks dos SyncVars alterados
 	public static void Quadro () {
 		foreach (NetworkPlayer carro in carros) {
 			Chama (carro, "Update");
@@ -175,17 +153,16 @@ public static class Exemplo {
 		}
 	}
 
-	static T Acha<T> (string nome) {
+	public static T Acha<T> (string nome) {
 		return GameObject.Find (nome).GetComponent<T> ();
 	}
 
 	static void Mostra () {
 		foreach (NetworkPlayer c in carros) {
-			Console.WriteLine ($"carro {carros.IndexOf (c) + 1}: {c.transform.Find ("PlayerName").GetComponent<TextMesh> ().text} cor {ColorUtility.ToHtmlStringRGB (c.transform.Find ("f1carroCap").Find ("Carro").GetComponent<MeshRenderer> ().material.color)} pista {c.syncNomePista} iniciou {c.syncGameStarted} ok {c.syncPlayerOk} pontos {c.syncPontos} total {c.syncTotal} tempo {c.syncTempo}");
+			Console.WriteLine ($"carro {carros.IndexOf (c) + 1}: {c.transform.Find ("PlayerName").GetComponent<TextMesh> ().text} cor {ColorUtility.ToHtmlStringRGB (c.color)} pista {c.syncNomePista} iniciou {c.syncGameStarted} ok {c.syncPlayerOk} pontos {c.syncPontos} total {c.syncTotal} tempo {c.syncTempo}");
 		}
-		Transform telaMultiplayer = GameObject.Find ("multiplayer").transform;
 		string[] cameras = { "MainCamera", "CameraNetwork", "CameraMapa" };
-		Console.WriteLine ($"pista {Acha<TextMesh> ("nome_pista").text} ({GameObject.FindGameObjectsWithTag ("peca-pista").Length} peças), voltas {Acha<TextMesh> ("voltas").text}, cameras {string.Join (" ", cameras.Where (n => Acha<Camera> (n).enabled))}, ok {telaMultiplayer.Find ("ok").gameObject.activeSelf}, aguarde {telaMultiplayer.Find ("aguarde").gameObject.activeSelf}");
+		Console.WriteLine ($"pista {Acha<TextMesh> ("nome_pista").text} ({GameObject.FindGameObjectsWithTag ("peca-pista").Length} peças), voltas {Acha<TextMesh> ("voltas").text}, cameras {string.Join (" ", cameras.Where (n => Acha<Camera> (n).enabled))}, ok {GameObject.Find ("ok").activeSelf}, aguarde {GameObject.Find ("aguarde").activeSelf}");
 		Console.WriteLine ($"chat: {Acha<Text> ("NetworkChat").text?.Replace ("\n", " | ")} Valendo {Principal.Valendo} rede {Acha<NetworkManager> ("NetworkManager").isNetworkActive}");
 	}
 }

@@ -143,7 +143,7 @@ public class NetworkPlayer : NetworkBehaviour {
 	public void CmdSendChat(string text){
 		if ((String.Empty+text).Contains (": pista:")) {
 			string[] fields = text.Split (new Char [] {'"'});
-			string nomePista = fields [1];
+			string nomePista = fields.Length > 1 ? fields [1] : String.Empty;
 
 			for (int pista = 0; pista < Principal.nomesPistas.Length; pista++) {
 				if( Principal.nomesPistas[pista].Equals(nomePista)){

@@ -80,8 +80,7 @@ public class Testes {
 
 	[Fact]
 	public void DedicadoTrocaPistaPeloChatSoComNomeConhecido () {
-		Inicia ("dedicado", "entra", "entra", "1 CmdSendChat Bia: pista: \"Nada\"");
-		Executa ("1 CmdSendChat Bia: pista: Cotovelo");
+		Inicia ("dedicado", "entra", "entra", "1 CmdSendChat Bia: pista: \"Nada\"", "1 CmdSendChat Bia: pista: Cotovelo");
 		Assert.All (carros, c => Assert.Equal ("", c.syncNomePista));
 		Roda ("1 CmdSendChat Bia: pista: \"Cotovelo\"");
 		Assert.All (carros, c => Assert.Equal ("Cotovelo", c.syncNomePista));

@@ -193,8 +193,7 @@ public class NetworkPlayer : NetworkBehaviour {
 		Transform bodyCarro = transform.Find("f1carroCap").Find("Carro");
 		MeshRenderer mesh = bodyCarro.GetComponent<MeshRenderer> ();
 		Shader shader = mesh.material.shader;
-		Material m_Material;
-		m_Material = new Material(shader);
+		Material m_Material = new Material(shader);
 		m_Material.name = "temp";
 		m_Material.color = color;
 		mesh.material = m_Material;
@@ -370,8 +369,8 @@ public class NetworkPlayer : NetworkBehaviour {
 		
 		GameObject network_pista = GameObject.Find ("pista");
 		Transform transformCarro1 = network_pista.transform.Find (nomeCarro);
-		transformCarro1.transform.localPosition = Pista.Posicao [pos];
-		Util.setEulerAngleY(transformCarro1.transform, Pista.iniDir);
+		transformCarro1.localPosition = Pista.Posicao [pos];
+		Util.setEulerAngleY(transformCarro1, Pista.iniDir);
 	}
 
 	private void posicionaPlayer(){
@@ -380,7 +379,6 @@ public class NetworkPlayer : NetworkBehaviour {
 		int c = 0;
 		foreach (GameObject carro in carros) {
 			c++;
-			NetworkPlayer JogadorLocal = carro.GetComponent<NetworkPlayer> ();
 			carro.transform.position = Pista.Posicao [c];
 			Util.setEulerAngleY(carro.transform, Pista.iniDir);
 		}

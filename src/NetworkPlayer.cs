@@ -239,9 +239,9 @@ public class NetworkPlayer : NetworkBehaviour {
 		contaVoltas.passouAntes = false;
 		contaVoltas.passouDepois = false;
 
-		MoveCar carro2 = carro.GetComponent<MoveCar> ();
-		carro2.IsBot = false;
-		carro2.stopImediately ();
+		MoveCar moveCar = carro.GetComponent<MoveCar> ();
+		moveCar.IsBot = false;
+		moveCar.stopImediately ();
 	}
 
 	public void ResetVoltasAll(){
@@ -367,10 +367,10 @@ public class NetworkPlayer : NetworkBehaviour {
 
 	private void posiciona(string nomeCarro, int pos){
 		
-		GameObject network_pista = GameObject.Find ("pista");
-		Transform transformCarro1 = network_pista.transform.Find (nomeCarro);
-		transformCarro1.localPosition = Pista.Posicao [pos];
-		Util.setEulerAngleY(transformCarro1, Pista.iniDir);
+		GameObject pista = GameObject.Find ("pista");
+		Transform transformCarro = pista.transform.Find (nomeCarro);
+		transformCarro.localPosition = Pista.Posicao [pos];
+		Util.setEulerAngleY(transformCarro, Pista.iniDir);
 	}
 
 	private void posicionaPlayer(){
@@ -504,9 +504,9 @@ public class NetworkPlayer : NetworkBehaviour {
 
 		GameObject[] carros = GameObject.FindGameObjectsWithTag ("carro");
 		foreach (GameObject carro in carros) {
-			NetworkPlayer NetworkPlayer = carro.GetComponents<NetworkPlayer> () [0];
-			if (NetworkPlayer.isServer && NetworkPlayer.isLocalPlayer) {
-				return NetworkPlayer;
+			NetworkPlayer networkPlayer = carro.GetComponents<NetworkPlayer> () [0];
+			if (networkPlayer.isServer && networkPlayer.isLocalPlayer) {
+				return networkPlayer;
 			}
 		}
 
@@ -517,9 +517,9 @@ public class NetworkPlayer : NetworkBehaviour {
 
 		GameObject[] carros = GameObject.FindGameObjectsWithTag ("carro");
 		foreach (GameObject carro in carros) {
-			NetworkPlayer NetworkPlayer = carro.GetComponents<NetworkPlayer> () [0];
-			if (NetworkPlayer.isLocalPlayer) {
-				return NetworkPlayer;
+			NetworkPlayer networkPlayer = carro.GetComponents<NetworkPlayer> () [0];
+			if (networkPlayer.isLocalPlayer) {
+				return networkPlayer;
 			}
 		}
 
